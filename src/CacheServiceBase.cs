@@ -72,14 +72,12 @@ namespace QuaraNo.Common.Caching.LiteDB
         public virtual T? Get(int id)
         {
             // Returns null when no record has this id.
-            var result = _collection.Find(x => x.Id == id);
-            return result?.FirstOrDefault();
+            return _collection.Find(x => x.Id == id)?.FirstOrDefault();
         }
 
         public virtual T? Get(Expression<Func<T, bool>> expression)
         {
-            var result = _collection.Find(expression);
-            return result?.FirstOrDefault();
+            return _collection.Find(expression)?.FirstOrDefault();
         }
 
         public virtual BsonValue Insert(T model)
